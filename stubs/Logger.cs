@@ -3,9 +3,6 @@ using System;
 
 namespace Evritra.Modern.Utilities.Services.Logging
 {
-    /// <summary>
-    /// Logger
-    /// </summary>
     public static class Logger
     {
         private static Configuration _configuration = new Configuration();
