@@ -57,12 +57,13 @@ public class PluginEntryTests
     public void SignOutAndClearCredentialsForgetTheToken()
     {
         Send("Get-Token", "al");
+        Send("Set-UserSecret", "s");
         Assert.Equal("True", Send("Get-TokenExists"));
         Assert.Equal("True", Send("Set-SignOut"));
         Assert.Equal("False", Send("Get-TokenExists"));
+        Assert.Null(Send("Get-UserSecret"));
         Send("Get-Token", "al");
         Send("Set-TelUserProfile", "1");
-        Send("Set-UserSecret", "s");
         Assert.Equal("True", Send("Clear-Credentials"));
         Assert.Equal("False", Send("Get-TokenExists"));
         Assert.Null(Send("Get-UserSecret"));
@@ -73,11 +74,14 @@ public class PluginEntryTests
     [Fact]
     public void UserSecretIsGeneratedOrSetThenKept()
     {
+        Send("Get-Token", "al");
         var secret = Send("Generate-UserSecret");
         Assert.Equal(32, Convert.FromBase64String(secret).Length);
         Assert.Equal(secret, Send("Get-UserSecret"));
         Assert.Null(Send("Set-UserSecret"));
         Assert.Equal("s", Send("Set-UserSecret", "s"));
+        Send("Get-Token", "bo");
+        Assert.Null(Send("Get-UserSecret"));
     }
 
     [Fact]

@@ -32,6 +32,7 @@ namespace Evritra.Modern.Plugins.IxtaTix
             if ((string)_userProfile?.Element("UserName") != userName)
             {
                 _userProfile = new XElement("UserProfile", new XElement("UserName", userName));
+                _userSecret = null;
             }
             return Task.FromResult(_token);
         }
@@ -64,7 +65,7 @@ namespace Evritra.Modern.Plugins.IxtaTix
             SetUserSecretAsync(Convert.ToBase64String(RandomNumberGenerator.GetBytes(32)));
 
         public Task<string> GetUserSecretAsync(string parameter) =>
-            Task.FromResult(_userSecret ?? throw new InvalidOperationException("No user secret is kept"));
+            Task.FromResult(SignedIn(_userSecret) ?? throw new InvalidOperationException("No user secret is kept"));
 
         public Task<string> SetUserSecretAsync(string parameter) => Task.FromResult(_userSecret = NotEmpty(parameter, "user secret"));
 
