@@ -151,9 +151,7 @@ namespace Evritra.Modern.Plugins.IxtaTix
         public string HandleEvent(string eventXml)
         {
             Logger.Log(Logger.LogSeverity.Verbose, "HandleEvent received event with parameter:\n{0}", eventXml);
-            string retVal = null;
-
-            retVal = _pluginEntryWrapper.HandleEvent(eventXml);
+            string retVal = _pluginEntryWrapper.HandleEvent(eventXml);
 
             Logger.Log(Logger.LogSeverity.Verbose, "HandleEvent return value::\n{0}", retVal);
             return retVal;
@@ -169,9 +167,7 @@ namespace Evritra.Modern.Plugins.IxtaTix
         public string HandleAppRequest(string contractRequestXml, Func<string, bool> responseFunction, WaitHandle cancelEvent)
         {
             Logger.Log(Logger.LogSeverity.Verbose, "HandleRequest received xml of length {0}", contractRequestXml == null ? 0 : contractRequestXml.Length);
-            string retVal = null;
-
-            retVal = _pluginEntryWrapper.HandleAppRequest(contractRequestXml, responseFunction, cancelEvent);
+            string retVal = _pluginEntryWrapper.HandleAppRequest(contractRequestXml, responseFunction, cancelEvent);
             if (responseFunction != null && !string.IsNullOrEmpty(retVal))
             {
                 responseFunction(retVal);
